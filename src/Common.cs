@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -207,6 +206,92 @@ namespace Common
         [Description("Bottom")]
         Bottom
     }
+
+    /// <summary>
+    /// Physical quantity of a unit; every member from Number on has no unit.
+    /// </summary>
+    public enum Quantity
+    {
+        Pulses,
+        Volume,
+        Flow,
+        Mass,
+        Time,
+        Temperature,
+        Pressure,
+        Humidity,
+        Error,
+        Length,
+        Density,
+        Energy,
+        Conductivity,
+        PulsePerLtr,
+        PulsePerKWh,
+        Current,
+        Voltage,
+        Number
+    }
+
+    /// <summary>
+    /// Water the meter is tested with.
+    /// </summary>
+    public enum Medium
+    {
+        ColdWater,
+        HotWater
+    }
+
+    /// <summary>
+    /// Names of the test flow rates.
+    /// </summary>
+    public enum FlowNames
+    {
+        Q3Q2Q1,
+        QnQtQmin,
+        QpQi
+    }
+
+    /// <summary>
+    /// Test profile of a meter, compound ones for main and auxiliary meter.
+    /// </summary>
+    public enum ProfileType
+    {
+        Q3R,
+        QnClassColdWater,
+        QnClassHotWater,
+        QpQi,
+        CompoundQ3RQ3R,
+        CompoundQ3RQnClass,
+        CompoundQnClassQnClass,
+        CompoundQnClassQ3R,
+        CompoundQpQiQpQi
+    }
+
+    /// <summary>
+    /// User groups.
+    /// </summary>
+    public enum GID
+    {
+        Manager,
+        Electrician
+    }
+
+    /// <summary>
+    /// Where the user was authorized.
+    /// </summary>
+    public enum AuthorizedAs
+    {
+        Local,
+        Remote
+    }
+
+    /// <summary>
+    /// Database kinds.
+    /// </summary>
+    public enum DBType
+    {
+        MySql
+    }
     #endregion
 }
 
@@ -226,5 +311,13 @@ namespace Common.Forms
     /// <param name="sender">Object which has triggered the event.</param>
     /// <param name="e">Extended argument for subitems.</param>
     public delegate void SubItemEventHandler(object sender, SubItemEventArgs e);
+
+    public class SubItemEndEditingEventArgs : EventArgs
+    {
+    }
+
+    public class SubItemEventArgs : EventArgs
+    {
+    }
     #endregion
 }

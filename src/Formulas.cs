@@ -97,7 +97,7 @@ namespace Common {
             // Kelvin and pascal are required by the saturation vapour pressure formula below.
             double T = 273.15 + tempC;
             double p = pressureBar * 100000.0;
-            double p_s = 0.00012811805 * T * T - 0.0195098700 * T + 34.0492603400 - 6353.6310000000 / T;
+            double p_s = 0.000012811805 * T * T - 0.0195098700 * T + 34.0492603400 - 6353.6310000000 / T;
             // The polynomial gives the logarithm of saturation vapour pressure, so it must be
             // exponentiated.
             p_s = Math.Exp(p_s);

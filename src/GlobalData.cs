@@ -2,6 +2,28 @@ using System;
 
 namespace Common {
     /// <summary>
+    /// The local water sample that all water densities are shifted by; set by the program.
+    /// Until then the sample is distilled water.
+    /// </summary>
+    public static class GlobalData {
+        public static double SampleTemp = 20;
+        public static double SampleDensity = Formulas.DistilledWaterDensityFromTemp(20);
+        public static double Buoyancy;
+    }
+
+    /// <summary>
+    /// A logged-in user, implemented by the program with its user database.
+    /// </summary>
+    public interface IUser {
+        string UserName { get; }
+        string FullName { get; }
+        int Number { get; }
+        bool IsPowerUser();
+        bool IsMemberOf(GID groupId);
+        bool IsMemberOf(GID[] groupIds);
+    }
+
+    /// <summary>
     /// A UserAndForm pairs up each entry of login with the form wague of the corresponded Form
     /// </summary>
     internal class UserAndForm {

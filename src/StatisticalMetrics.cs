@@ -35,6 +35,7 @@ namespace Common {
 
             // 3.   Find the shift in the original OptoData buffer
             float[] modEmfV = GetModulatedEmf(optoData, optoDataCount, AdcBit);
+            emfV = modEmfV;
             // Each kernel weights the four phases of the modulation cycle, giving one component
             // per kernel.
             FindShiftAndDemodulate(modEmfV, downsample,
@@ -247,7 +248,7 @@ namespace Common {
             float q1 = deviation[deviation.Length / 4];
             float q3 = deviation[3 * deviation.Length / 4];
 
-            int len = deviation.Length / 2;
+            int len = 3 * deviation.Length / 4 - deviation.Length / 4;
             float sum = 0f, sumsq = 0f;
             // Spread is taken from the interquartile half only, so extreme values do not inflate
             // it.

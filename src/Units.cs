@@ -501,7 +501,7 @@ namespace Common
 
         public static Unit FromDescription(string description)
         {
-            for (Unit u = Unit.None; u != Unit.DefaultExists; ++u)
+            for (Unit u = Unit.None; u != Unit.Count; ++u)
             {
                 if (u.ToDescription() == description)
                     return u;
