@@ -7,7 +7,7 @@ namespace Common {
     /// </summary>
     public static class GlobalData {
         public static double SampleTemp = 20;
-        public static double SampleDensity = Formulas.DistilledWaterDensityFromTemp(20);
+        public static double SampleDensity = Formulas.DistilledWaterDensityFromTemp(SampleTemp);
         public static double Buoyancy;
     }
 
