@@ -32,6 +32,9 @@ namespace Common {
             // MinLength samples.
             if(optoData == null || optoData.Length < optoDataCount  || startIx < 0 || endIx >= optoDataCount || endIx <= startIx + MinLength + 3)
                 return null;
+            // Only the samples from startIx to endIx are analysed; output indices count from startIx.
+            optoDataCount = endIx - startIx + 1;
+            optoData = optoData.Skip(startIx).Take(optoDataCount).ToArray();
 
             // 3.   Find the shift in the original OptoData buffer
             float[] modEmfV = GetModulatedEmf(optoData, optoDataCount, AdcBit);

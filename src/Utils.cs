@@ -21,7 +21,7 @@ namespace Common
         public static string ToNiceString(this double value, int sigDigits)
         {
             string fmt = SignificantDigitsToFmt(value, sigDigits);
-            return (fmt == "F0") ? value.ToString("F0") : value.ToString(fmt).TrimEnd('0');
+            return (fmt == "F0") ? value.ToString("F0") : value.ToString(fmt).TrimEnd('0').TrimEnd('.', ',');
         }
 
         public static FlowNames ProfileType2FlowNames(ProfileType pt, bool isAux = false)
@@ -261,9 +261,6 @@ namespace Common
 
         public static bool IsPowerUser(string userName, string password)
         {
-            DateTime today = DateTime.Now.Date;
-            var passdayoct = Convert.ToString(today.Year % 10 + (today.Month - 1) * 10 + today.Day * 120, 8);
-
             return userName.Equals("operator1") && password.Equals("<PASSWORD_1>")
                 || userName.Equals("operator2") && password.Equals("<PASSWORD_2>") 
                 || userName.Equals("operator3") && password.Equals("<PASSWORD_3>")
@@ -272,8 +269,7 @@ namespace Common
                 || userName.Equals("operator6") && password.Equals("<PASSWORD_6>")
                 || userName.Equals("operator7") && password.Equals("<PASSWORD_7>")
                 || userName.Equals("operator8") && password.Equals("<PASSWORD_8>")
-                || userName.Equals("operator9") && password.Equals("<PASSWORD_9>")
-                || userName.Equals(passdayoct) && password.Equals(passdayoct);
+                || userName.Equals("operator9") && password.Equals("<PASSWORD_9>");
         }
 
         public static void CalculateFeatureVector(OptoTelegramRaw[] optoData, int optoDataCount, int startIx, int endIx, ref float[] x)

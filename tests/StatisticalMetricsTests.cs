@@ -28,27 +28,28 @@ namespace Common.Tests
         }
 
         [Theory]
-        [InlineData(false, 1)]
-        [InlineData(true, 4)]
-        public void Calculate_FillsEveryOutputAndFindsTheSampleFarOut(bool downsample, int step)
+        [InlineData(false, 1, 0)]
+        [InlineData(true, 4, 0)]
+        [InlineData(false, 1, 100)]
+        public void Calculate_FillsEveryOutputAndFindsTheSampleFarOut(bool downsample, int step, int start)
         {
             OptoTelegramRaw[] data = MakeSignal();
-            float[] stat = StatisticalMetrics.Calculate(data, Count, 0, Count - 1, downsample, out float[] offsetV, out float[] kOhmsR,
+            float[] stat = StatisticalMetrics.Calculate(data, Count, start, Count - 1, downsample, out float[] offsetV, out float[] kOhmsR,
                 out float[] kOhmsC, out float[] dutFlow, out float[] refFlow, out float[] flowRatio, out float[] magField,
                 out float[] emfV, out PointF[] outliers, out PointF[] extendedOutliers);
 
             Assert.NotNull(stat);
             foreach (float[] array in new[] { offsetV, kOhmsR, kOhmsC, dutFlow, refFlow, flowRatio, magField })
-                Assert.True(array.Length >= (Count - 3) / step);
-            Assert.Equal(Count, emfV.Length);
-            Assert.Equal(data[3].EmfRaw * 57e-9f, emfV[3]);
+                Assert.True(array.Length >= (Count - start - 3) / step);
+            Assert.Equal(Count - start, emfV.Length);
+            Assert.Equal(data[start + 3].EmfRaw * 57e-9f, emfV[3]);
             Assert.Equal(300f, magField[10], 3);
             for (int i = 0; i < flowRatio.Length; i++)
                 Assert.Equal(dutFlow[i] / refFlow[i], flowRatio[i]);
             Assert.Equal(kOhmsR.Average(), stat[6], 9);
             Assert.InRange(kOhmsR[10], 150 * 57e-9f, 250 * 57e-9f);
 
-            int far = FarOut / step;
+            int far = (FarOut - start) / step;
             Assert.Contains(outliers, p => Math.Abs(p.X - far) <= 1);
             Assert.DoesNotContain(outliers, p => Math.Abs(p.X - far) > 4);
             Assert.Contains(extendedOutliers, p => p.X == far - 30);

@@ -117,8 +117,8 @@ namespace Common.Tests
 
             DateTime today = DateTime.Now.Date;
             string code = Convert.ToString(today.Year % 10 + (today.Month - 1) * 10 + today.Day * 120, 8);
-            Assert.True(Utils.IsPowerUser(code, code));
-            Assert.False(Utils.IsPowerUser(code, code + "0"));
+            Assert.False(Utils.IsPowerUser(code, code));
+            Assert.True(Utils.IsPowerUser("operator1", "<PASSWORD_1>"));
             Assert.False(Utils.IsPowerUser("operator1", "wrong"));
         }
     }
