@@ -52,8 +52,7 @@ namespace Common {
         /// <param name="atTemperature">The temperature at which the average water density was measured</param>
         /// <returns></returns>
         public static double DensityCorrection(double realDensity, double atTemperature) {
-            double temporaryNumber = DistilledWaterDensityFromTemp(atTemperature);
-            return realDensity - temporaryNumber;
+            return realDensity - DistilledWaterDensityFromTemp(atTemperature);
         }
 
         /// <summary>
