@@ -16,15 +16,7 @@ namespace Common {
         /// Every out array is null when the input check fails; then the method returns null.
         /// </summary>
         public static float[] Calculate(OptoTelegramRaw[] optoData, int optoDataCount, int startIx, int endIx, bool downsample, out float[] offsetV, out float[] kOhmsR, out float[] kOhmsC, out float[] dutFlow, out float[] refFlow, out float[] flowRatio, out float[] magField, out float[] emfV, out PointF[] outliers, out PointF[] extendedOutliers) {
-            float[] data = null;
-            emfV = data;
-            magField = data;
-            flowRatio = data;
-            refFlow = data;
-            dutFlow = data;
-            kOhmsC = data;
-            kOhmsR = data;
-            offsetV = data;
+            emfV = magField = flowRatio = refFlow = dutFlow = kOhmsC = kOhmsR = offsetV = null;
 
             // 2.   Prepare and Downsample
             outliers = extendedOutliers = null;
