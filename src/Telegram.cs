@@ -149,9 +149,8 @@ namespace Common {
             sb.Append(defLen.ToString());
             sb.Append(" bytes:");
             for(int i = from; i < from + defLen; i++) {
-                byte b = data[i];
                 sb.Append(" ");
-                sb.Append(((int) b).ToString("X2"));
+                sb.Append(data[i].ToString("X2"));
             }
             return sb.ToString();
         }
@@ -163,9 +162,8 @@ namespace Common {
             sb.Append(defLen.ToString());
             sb.Append(" bytes:");
             for(int i = from; i < from + defLen; i++) {
-                byte b = data[i];
                 sb.Append(" ");
-                sb.Append(((int) b).ToString("X2"));
+                sb.Append(data[i].ToString("X2"));
             }
             return sb.ToString();
         }
