@@ -231,8 +231,8 @@ namespace Common
         public static string GetHash(string text)
         {
             byte[] bytes = Encoding.Unicode.GetBytes(text);
-            System.Security.Cryptography.SHA512Managed hashstring = new System.Security.Cryptography.SHA512Managed();
-            byte[] hashBytes = hashstring.ComputeHash(bytes);
+            System.Security.Cryptography.SHA512Managed sha512 = new System.Security.Cryptography.SHA512Managed();
+            byte[] hashBytes = sha512.ComputeHash(bytes);
             string hash = string.Empty;
             foreach (byte x in hashBytes)
             {
