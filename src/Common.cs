@@ -178,7 +178,7 @@ namespace Common
         [Description("mV")]
         mV,
         /// <summary>
-        /// Count is not a unit: it equals the number of real members (63 here) and can size arrays
+        /// Count is not a unit: it equals the number of real members (73 here) and can size arrays
         /// or bound loops over 0..Count-1, so keep it last and give it no Description.
         /// </summary>
         Count

@@ -47,7 +47,7 @@ namespace Common {
     /// </summary>
     public static class CurrentUser {
         /// <summary>
-        /// A stack with StackUserFormData structures (for every logged in form one entry)
+        /// A stack with UserAndForm entries (for every logged in form one entry)
         /// </summary>
         private static readonly System.Collections.Generic.Stack<UserAndForm> userStack = new System.Collections.Generic.Stack<UserAndForm> ();
         /// <summary>
